@@ -28,15 +28,14 @@ namespace ValdaTroProvider
         readonly HttpListener listener = new HttpListener();
         readonly Dictionary<string, JObject> accounts;
         readonly Dictionary<string, Transaction> redemptions = new Dictionary<string, Transaction>();
+        readonly string appToken;
         int lastTransaction;
-
-        public string AppToken { get; set; }
 
         public ProviderServer(string prefix, string appToken, string accountsFile)
         {
             accounts = JArray.Parse(File.ReadAllText(accountsFile)).Cast<JObject>()
                 .ToDictionary(account => (string)account["accountNumber"]);
-            AppToken = appToken;
+            this.appToken = appToken;
             listener.Prefixes.Add(prefix);
         }
 
@@ -69,7 +68,7 @@ namespace ValdaTroProvider
                 var request = context.Request;
                 try
                 {
-                    if (request.Headers["AppToken"] != AppToken)
+                    if (request.Headers["AppToken"] != appToken)
                     {
                         status = 401;
                         answer = new JObject { ["Message"] = "Authorization has been denied for this request." };

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using MarsFramework.Entities;
 using Obvifen.MMS.Entities.Core;
@@ -18,12 +19,15 @@ namespace ValdaTro.Tests
     /// </summary>
     static class Platform
     {
-        public const string AppToken = "valdatro-test-token";
-
-        public static ProviderServer StartProvider(string appToken = AppToken)
+        /// <summary>
+        /// Starts the stand-in where App.config points the plug-in, expecting the plug-in's
+        /// AppToken unless another is given.
+        /// </summary>
+        public static ProviderServer StartProvider(string appToken = null)
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            var provider = new ProviderServer("http://127.0.0.1:8732/", appToken, Path.Combine(folder, "accounts.json"));
+            var settings = ConfigurationManager.AppSettings;
+            var provider = new ProviderServer(settings["BaseAddress"], appToken ?? settings["AppToken"],
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "accounts.json"));
             provider.Start();
             return provider;
         }
