@@ -5,6 +5,7 @@ using System.Configuration;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
+using System.Threading.Tasks;
 using System.Web.Script.Serialization;
 using MarsFramework;
 using MarsFramework.Entities;
@@ -695,10 +696,9 @@ namespace ValdaTro
                 // UriFormatException. That exception is caught below and reported as
                 // SUBSYTEM_EXCEPTION.
                 client.BaseAddress = new Uri(baseAddress);
-                // The query values are concatenated without URL encoding, so they must not contain
-                // '&', '=' or '#'.
-                string param = @"?AccountNumber=" + accountInfoRequest.
-                    AccountNumber + @"&ClientID=" + accountInfoRequest.ClientID;
+                // The query values are URL-encoded, so '&', '=' or '#' in them stay part of the value.
+                string param = @"?AccountNumber=" + Uri.EscapeDataString(accountInfoRequest.
+                    AccountNumber) + @"&ClientID=" + Uri.EscapeDataString(accountInfoRequest.ClientID);
                 var response = client.GetAsync(ConfigurationManager.
                    AppSettings["DemographicsUri"] + param).Result;
                 // ReadAsAsync<Object> parses the body through Json.NET's formatter. ToString()
@@ -740,7 +740,7 @@ namespace ValdaTro
                 // Provider-level failures travel in result.Error and are mapped later.
                 serviceCallStatus = PopulateStatus(ErrorFields.SUCCESS, new Dictionary<string,string>(),true);
             }
-            catch (TimeoutException tEx)
+            catch (AggregateException tEx) when (tEx.InnerException is TaskCanceledException)
             {
                 UpdateProviderEvent(Mode.BatchError);
                 serviceCallStatus = PopulateStatus(ErrorFields.TIMEOUT, new Dictionary<string, string>(), true);
@@ -749,7 +749,7 @@ namespace ValdaTro
             }
             catch (Exception ex)
             {
-                // Any failure while building the request, sending it, reading the body or
+                // Any other failure while building the request, sending it, reading the body or
                 // deserializing it ends here. The result stays null and the status is
                 // SUBSYTEM_EXCEPTION.
                 UpdateProviderEvent(Mode.BatchError);
@@ -850,10 +850,10 @@ namespace ValdaTro
                     {
                         if (searchOptions.cancelDetails.cancelOrderInformation != null)
                         {
-                            // int.Parse throws on non-numeric or out-of-range order ids. The
+                            // long.Parse throws on non-numeric or out-of-range order ids. The
                             // exception reaches the CancelPoints wrapper and becomes
                             // PROCESS_FAILURE. An empty id is sent as order 0.
-                            cancelPointsRequest.OrderNumber = !string.IsNullOrEmpty(searchOptions.cancelDetails.cancelOrderInformation.currentOrderId) ? int.Parse(searchOptions.cancelDetails.cancelOrderInformation.currentOrderId) : 0;
+                            cancelPointsRequest.OrderNumber = !string.IsNullOrEmpty(searchOptions.cancelDetails.cancelOrderInformation.currentOrderId) ? long.Parse(searchOptions.cancelDetails.cancelOrderInformation.currentOrderId) : 0;
                         }
                         if (searchOptions.cancelDetails.cancelInformation != null)
                         {
@@ -1031,12 +1031,13 @@ namespace ValdaTro
                         result = valdaTroresult;
                     }
                 }
+                UpdateProviderEvent(Mode.BatchEnd);
                 EventServiceHelper.MakeLogEntry("CancelPoints Response from ValdaTro", providerEvent,
                                         AppDomain.CurrentDomain.FriendlyName, result, Severity.Low);
                 serviceCallStatus = PopulateStatus(ErrorFields.SUCCESS, new Dictionary<string,string>(), true);
 
             }
-            catch (TimeoutException tEx)
+            catch (AggregateException tEx) when (tEx.InnerException is TaskCanceledException)
             {
                 UpdateProviderEvent(Mode.BatchError);
                 serviceCallStatus = PopulateStatus(ErrorFields.TIMEOUT, new Dictionary<string, string>(), true);
@@ -1317,8 +1318,8 @@ namespace ValdaTro
 
                 client.DefaultRequestHeaders.Add("AppToken", ConfigurationManager.AppSettings["AppToken"]);
                 client.BaseAddress = new Uri(baseAddress);
-                string param = @"?AccountNumber=" + getDemographicsRequest.
-                    AccountNumber + @"&ClientID=" + getDemographicsRequest.ClientID;
+                string param = @"?AccountNumber=" + Uri.EscapeDataString(getDemographicsRequest.
+                    AccountNumber) + @"&ClientID=" + Uri.EscapeDataString(getDemographicsRequest.ClientID);
                 var response = client.GetAsync(ConfigurationManager.
                    AppSettings["DemographicsUri"] + param).Result;
                 dynamic responseBody = response.Content.ReadAsAsync<Object>().Result;
@@ -1353,7 +1354,7 @@ namespace ValdaTro
                 serviceCallStatus = PopulateStatus(ErrorFields.
                   SUCCESS, new Dictionary<string,string>(), true);
             }
-            catch (TimeoutException tEx)
+            catch (AggregateException tEx) when (tEx.InnerException is TaskCanceledException)
             {
                 UpdateProviderEvent(Mode.BatchError);
                 serviceCallStatus = PopulateStatus(ErrorFields.
@@ -1600,8 +1601,8 @@ namespace ValdaTro
 
                 client.DefaultRequestHeaders.Add("AppToken", ConfigurationManager.AppSettings["AppToken"]);
                 client.BaseAddress = new Uri(baseAddress);
-                string param = @"?AccountNumber=" + valdaTroPointBalanceRequest.
-                    AccountNumber + @"&ClientID=" + valdaTroPointBalanceRequest.ClientID;
+                string param = @"?AccountNumber=" + Uri.EscapeDataString(valdaTroPointBalanceRequest.
+                    AccountNumber) + @"&ClientID=" + Uri.EscapeDataString(valdaTroPointBalanceRequest.ClientID);
 
                 var response = client.GetAsync(ConfigurationManager.
                    AppSettings["PointBalanceUri"] + param).Result;
@@ -1632,12 +1633,13 @@ namespace ValdaTro
                         result = valdaTroresult;
                     }
                 }
+                UpdateProviderEvent(Mode.BatchEnd);
                 EventServiceHelper.MakeLogEntry("PointBalance Response from ValdaTro", providerEvent,
                                         AppDomain.CurrentDomain.FriendlyName, result, Severity.Low);
                 serviceCallStatus = PopulateStatus(ErrorFields.SUCCESS, new Dictionary<string,string>(), true);
             }
 
-            catch (TimeoutException tEx)
+            catch (AggregateException tEx) when (tEx.InnerException is TaskCanceledException)
             {
                 UpdateProviderEvent(Mode.BatchError);
                 serviceCallStatus = PopulateStatus(ErrorFields.TIMEOUT, new Dictionary<string, string>(), true);
@@ -1982,7 +1984,7 @@ namespace ValdaTro
                                         AppDomain.CurrentDomain.FriendlyName, result, Severity.Low);
                 serviceCallStatus = PopulateStatus(ErrorFields.SUCCESS, new Dictionary<string,string>(), true);
             }
-            catch (TimeoutException tEx)
+            catch (AggregateException tEx) when (tEx.InnerException is TaskCanceledException)
             {
                 UpdateProviderEvent(Mode.BatchError);
                 serviceCallStatus = PopulateStatus(ErrorFields.TIMEOUT, new Dictionary<string, string>(), true);
@@ -2275,7 +2277,7 @@ namespace ValdaTro
                                         AppDomain.CurrentDomain.FriendlyName, result, Severity.Low);
                 serviceCallStatus = PopulateStatus(ErrorFields.SUCCESS, new Dictionary<string,string>(), true);
             }
-            catch (TimeoutException tEx)
+            catch (AggregateException tEx) when (tEx.InnerException is TaskCanceledException)
             {
                 UpdateProviderEvent(Mode.BatchError);
                 serviceCallStatus = PopulateStatus(ErrorFields.

@@ -38,6 +38,8 @@ namespace ValdaTro.Tests
                 Assert.Equal("100200300", result.participant.participantIdentity.accountIdentifier);
                 Assert.Equal("25000", result.participant.pointBalance.pointBalance);
                 AssertAdaDetails(result.participant.contactInformation.contactInformation);
+                // An account number with a query delimiter reaches the provider whole.
+                AssertStatus(ErrorFields.INVALID_NUMBER, service.AccountInfo(Data(Account("100200300&1"))).status);
             }
         }
 
@@ -51,6 +53,7 @@ namespace ValdaTro.Tests
                 AssertStatus(ErrorFields.SUCCESS, result.status);
                 Assert.Equal("100200300", result.participant.participantIdentity.accountIdentifier);
                 AssertAdaDetails(result.participant.contactInformation.contactInformation);
+                AssertStatus(ErrorFields.INVALID_NUMBER, service.Demographics(Data(Account("100200300&1"))).status);
             }
         }
 
@@ -65,6 +68,7 @@ namespace ValdaTro.Tests
                 Assert.Equal("100200300", result.participant.participantIdentity.accountIdentifier);
                 Assert.Equal("25000", result.participant.pointBalance.pointBalance);
                 Assert.Equal("250", result.participant.pointBalance.pointCurrency);
+                AssertStatus(ErrorFields.INVALID_NUMBER, service.PointBalance(Data(Account("100200300&1"))).status);
             }
         }
     }

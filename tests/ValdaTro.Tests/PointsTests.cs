@@ -66,7 +66,7 @@ namespace ValdaTro.Tests
                     participantIdentity = Account("100200300"),
                     cancelDetails = new CancelDetails
                     {
-                        cancelOrderInformation = new OrderInformation { currentOrderId = "5003" },
+                        cancelOrderInformation = new OrderInformation { currentOrderId = "3000000003" },
                         cancelInformation = new PointsInformation { invoiceId = "INV-5003", pointAmount = 300, originalTransactionReferenceCode = redemption }
                     }
                 }));
