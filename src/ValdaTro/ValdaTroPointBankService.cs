@@ -995,15 +995,13 @@ namespace ValdaTro
 
                 client.DefaultRequestHeaders.Add("AppToken", ConfigurationManager.AppSettings["AppToken"]);
                 client.BaseAddress = new Uri(baseAddress);
-                var request = new HttpRequestMessage();
 
                 // The request object is serialized with JavaScriptSerializer and posted as UTF-8
-                // JSON. Only request.Content is sent; the HttpRequestMessage itself is never sent.
+                // JSON.
                 var jsonData = serializer.Serialize(CancelPointsRequest);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
-                request.Content = content;
                 // The relative URI comes from configuration and is resolved against BaseAddress.
-                var response = client.PostAsync(ConfigurationManager.AppSettings["CancelPointsUri"], request.Content).Result;
+                var response = client.PostAsync(ConfigurationManager.AppSettings["CancelPointsUri"], content).Result;
                 dynamic responseBody = response.Content.ReadAsAsync<Object>().Result;
                 if (response.IsSuccessStatusCode)
                 {
@@ -1944,13 +1942,10 @@ namespace ValdaTro
                 client.DefaultRequestHeaders.Add("AppToken", ConfigurationManager.AppSettings["AppToken"]);
                 client.BaseAddress = new Uri(baseAddress);
 
-                var request = new HttpRequestMessage();
-
                 var jsonData = serializer.Serialize(valdaTroRedeemPointsRequest);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
-                request.Content = content;
 
-                var response = client.PostAsync(ConfigurationManager.AppSettings["RedeemPointsUri"], request.Content).Result;
+                var response = client.PostAsync(ConfigurationManager.AppSettings["RedeemPointsUri"], content).Result;
                
                 dynamic responseBody = response.Content.ReadAsAsync<Object>().Result;
                 if (response.IsSuccessStatusCode)
@@ -2240,11 +2235,9 @@ namespace ValdaTro
 
                 client.DefaultRequestHeaders.Add("AppToken", ConfigurationManager.AppSettings["AppToken"]);
                 client.BaseAddress = new Uri(baseAddress);
-                var request = new HttpRequestMessage();
                 var jsonData = serializer.Serialize(returnPointRequest);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
-                request.Content = content;
-                var response = client.PostAsync(ConfigurationManager.AppSettings["ReturnPointsUri"], request.Content).Result;
+                var response = client.PostAsync(ConfigurationManager.AppSettings["ReturnPointsUri"], content).Result;
                 dynamic responseBody = response.Content.ReadAsAsync<Object>().Result;
                 if (response.IsSuccessStatusCode)
                 {
