@@ -774,17 +774,17 @@ namespace ValdaTro
         /// <returns>
         ///  CancelPointsSearch.
         /// </returns>
-        private CancelPointsSearchResult CancelPoints(CancelPointsSearchOptions searchoptions, ApplicationData appData, IEvent iEvent)
+        private CancelPointsSearchResult CancelPoints(CancelPointsSearchOptions searchOptions, ApplicationData appData, IEvent iEvent)
         {
             CancelPointsSearchResult cancelPointsResponse = null;
             try
             {
                 marsEvent = iEvent;
                 cancelPointsResponse = InitializeCancelPointsResponse();
-                ServiceStatus serviceCallStatus = ValidateCancelPointsRequest(searchoptions);
+                ServiceStatus serviceCallStatus = ValidateCancelPointsRequest(searchOptions);
                 if (serviceCallStatus.StatusCode == GetStatusCodeFromErrorMessage(ErrorFields.SUCCESS))
                 {
-                    CancelPointsRequest cancelPointsRequest = BuildCancelPointsRequest(searchoptions, appData);
+                    CancelPointsRequest cancelPointsRequest = BuildCancelPointsRequest(searchOptions, appData);
                     cancelPointsResponse = ProcessCancelPointsResponse(cancelPointsRequest);
                 }
                 else
@@ -921,7 +921,7 @@ namespace ValdaTro
         /// <returns>
         /// cancelPoints Response
         /// </returns>
-        private CancelPointsSearchResult ProcessCancelPointsResponse(CancelPointsRequest CancelPointsRequest)
+        private CancelPointsSearchResult ProcessCancelPointsResponse(CancelPointsRequest cancelPointsRequest)
         {
 
             ServiceStatus svcCallStatus;
@@ -929,7 +929,7 @@ namespace ValdaTro
             CancelPointsSearchResult cancelPointsResponse = new CancelPointsSearchResult();
             try
             {
-                valdaTroResponse = InvokeValdaTroForCancelPoints(CancelPointsRequest, out svcCallStatus);
+                valdaTroResponse = InvokeValdaTroForCancelPoints(cancelPointsRequest, out svcCallStatus);
                 if (svcCallStatus.StatusCode == GetStatusCodeFromErrorMessage(ErrorFields.SUCCESS))
                 {
                     if (valdaTroResponse != null)
@@ -969,7 +969,7 @@ namespace ValdaTro
         /// <returns>
         ///	 ValdaTrovice Request.
         /// </returns>
-        private CancelPointsResponse InvokeValdaTroForCancelPoints(CancelPointsRequest CancelPointsRequest, out ServiceStatus serviceCallStatus)
+        private CancelPointsResponse InvokeValdaTroForCancelPoints(CancelPointsRequest cancelPointsRequest, out ServiceStatus serviceCallStatus)
         {
             CancelPointsResponse result = null;
             serviceCallStatus = new ServiceStatus();
@@ -983,7 +983,7 @@ namespace ValdaTro
             {
                 InitializeProviderEvent(marsEvent, "CancelPoints");
                 EventServiceHelper.MakeLogEntry("Sending CancelPoints request to ValdaTro", providerEvent,
-                AppDomain.CurrentDomain.FriendlyName, CancelPointsRequest, Severity.Low);
+                AppDomain.CurrentDomain.FriendlyName, cancelPointsRequest, Severity.Low);
                 providerEvent.StartDateTime = DateTime.Now;
                 int timeOut;
                 var client = new HttpClient
@@ -998,7 +998,7 @@ namespace ValdaTro
 
                 // The request object is serialized with JavaScriptSerializer and posted as UTF-8
                 // JSON.
-                var jsonData = serializer.Serialize(CancelPointsRequest);
+                var jsonData = serializer.Serialize(cancelPointsRequest);
                 var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
                 // The relative URI comes from configuration and is resolved against BaseAddress.
                 var response = client.PostAsync(ConfigurationManager.AppSettings["CancelPointsUri"], content).Result;
@@ -1159,24 +1159,24 @@ namespace ValdaTro
         }
 
         /// <summary>
-        /// This method is used to build the account info request.
+        /// This method is used to build the Demographics request.
         /// </summary>
         /// <param name="searchOptions">This parameter is used to take the input
         /// for the searchOptions</param>
         /// <returns>
-        /// Account Info Request
+        /// Demographics Request
         /// </returns>
         private DemographicsRequest BuildDemographicsRequest(
             ParticipantIdentity participantIdentity, ApplicationData appData)
         {
-            DemographicsRequest accountInfoRequest = null;
+            DemographicsRequest demographicsRequest = null;
             try
             {
-                accountInfoRequest = new DemographicsRequest();
+                demographicsRequest = new DemographicsRequest();
                 // A null identity is rejected earlier by validation, so the AccountNumber comes
                 // from the identity.
-                accountInfoRequest.AccountNumber = participantIdentity != null ? participantIdentity.accountIdentifier : string.Empty;
-                accountInfoRequest.ClientID = appData.
+                demographicsRequest.AccountNumber = participantIdentity != null ? participantIdentity.accountIdentifier : string.Empty;
+                demographicsRequest.ClientID = appData.
                  GetAttributeValueByCd(
                  "ClientIdentifier") != null ? appData.
                  GetAttributeValueByCd(
@@ -1188,7 +1188,7 @@ namespace ValdaTro
                 throw;
             }
 
-            return accountInfoRequest;
+            return demographicsRequest;
         }
 
         /// <summary>
