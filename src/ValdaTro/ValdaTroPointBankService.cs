@@ -609,7 +609,7 @@ namespace ValdaTro
                                 accountInfoResponse.participant.contactInformation.contactInformation.contactName.lastName = valdaTroResponse.Participant.LastName ?? string.Empty;
                                 accountInfoResponse.participant.contactInformation.contactInformation.contactName.middleName = valdaTroResponse.Participant.MiddleInitial ?? string.Empty;
                                 // The addresses collection is assigned twice. The second
-                                // assignment at line 604 is the one that receives the address.
+                                // assignment, below, is the one that receives the address.
                                 accountInfoResponse.participant.contactInformation.contactInformation.
                                  addresses = new Collection<Address>();
                                 accountInfoResponse.
@@ -2411,8 +2411,7 @@ namespace ValdaTro
                                 // failed". Braces are removed only when at least one parameter
                                 // exists, so a null or empty dictionary leaves any placeholders as
                                 // they are.
-                                message = message.Replace(string.Format("{0}",
-                                 param.Key), param.Value);
+                                message = message.Replace(param.Key, param.Value);
                                 message = message.Replace("{", "");
                                 message = message.Replace("}", "");
                             }
